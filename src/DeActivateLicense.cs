@@ -1,0 +1,365 @@
+using Microsoft.Win32;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Documents;
+using System.Windows.Input;
+
+namespace MSS60_Binary_Modification_Tool
+{
+    /// <summary>
+    /// Interaction logic for LicenseMaintenance.xaml
+    /// </summary>
+    public partial class DeActivateLicense : Window
+    {
+        public string[] decodedvals;
+        public string tempdecode;
+        public string heh;
+        public string heh2;
+
+        public string MachineIDReq;
+        public string MachineIDAct;
+
+        public string LicenseTypeReq;
+        public string LicenseTypeAct;
+
+        public string BinaryVerReq;
+        public string BinaryVerAct;
+
+        public string GUIDKey;
+        public string CheckforReq;
+        public string CheckforLic;
+        public string GetRegKey;
+        public string CheckforGUID;
+        public string CheckforExistingActivation;
+
+
+        public int tempcount;
+
+        public bool LicReqFoundInReg = true;
+        public bool LicActFoundInReg = true;
+
+        public string BackupLicense;
+        public string BackupRequest;
+        public DeActivateLicense()
+        {
+            InitializeComponent();
+            this.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
+
+            List<Tuple<int, string, string>> rows = new List<Tuple<int, string, string>>();
+            List<Tuple<int, string, string>> rows2 = new List<Tuple<int, string, string>>();
+
+            StatusBox.Text = "N/A";
+            GeneratedBox.Text = "N/A";
+            TypeBox.Text = "N/A";
+            VersionBox.Text = "N/A";
+
+            CheckforGUID = string.Empty;
+
+
+            RegistryKey rk = null;
+
+            if (Environment.Is64BitOperatingSystem)
+            {
+                rk = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
+            }
+            else
+            {
+                rk = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32);
+            }
+
+
+            try
+            {
+                rk = rk.OpenSubKey(@"Software\\DorteFen\\MSS60Tool\\", true);
+                CheckforGUID = rk.GetValue("GUID").ToString();
+                string[] decryptedvalsæ = HashingAlg.DecryptRijndael(CheckforGUID, "").Split('/');
+
+
+                TypeBox.Text = decryptedvalsæ[2];
+                VersionBox.Text = decryptedvalsæ[4];
+                GeneratedBox.Text = "Yes";
+                LicReqFoundInReg = true;
+            }
+            catch (NullReferenceException)
+            {
+                StatusBox.Text = "Unlicensed";
+                GeneratedBox.Text = "Not generated";
+                BackupButton.IsEnabled = false;
+                RemoveButton.IsEnabled = false;
+                LicReqFoundInReg = false;
+            }
+
+            try
+            {
+                CheckforLic = rk.GetValue("License").ToString();
+                LicActFoundInReg = true;
+            }
+            catch (NullReferenceException)
+            {
+                StatusBox.Text = "Unlicensed";
+                BackupButton.IsEnabled = false;
+                RemoveButton.IsEnabled = false;
+                LicActFoundInReg = false;
+            }
+            if (LicActFoundInReg && LicReqFoundInReg)
+            {
+                StatusBox.Text = "Licensed";
+            }
+
+            //fill license dropdown
+            try
+            {
+                Registry.CurrentUser.OpenSubKey(@"SOFTWARE\\DorteFen\\MSS60Tool\\Licenses").GetValueNames();
+                RegistryKey rk7 = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\\DorteFen\\MSS60Tool\\");
+                string[] valueNames10 = rk7.GetValueNames();
+                foreach (string s2 in valueNames10)
+                {
+                    if (s2.Contains("GUID_"))
+                    {
+                        string objValue = string.Empty;
+                        RegistryKey regkeyxor = null;
+                        if (Environment.Is64BitOperatingSystem)
+                        {
+                            regkeyxor = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
+
+                        }
+                        else
+                        {
+                            regkeyxor = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32);
+                        }
+                        regkeyxor = regkeyxor.OpenSubKey(@"Software\\DorteFen\\MSS60Tool\\");
+                        string readvalue = regkeyxor.GetValue(s2).ToString();
+
+                        RegistryKey myGuidKey = Registry.CurrentUser.CreateSubKey("Software\\\\DorteFen\\\\MSS60Tool\\\\Requests\\\\");
+                        myGuidKey.SetValue(s2, readvalue);
+                        RegistryKey oldRegistryKey8 = Registry.CurrentUser.OpenSubKey(@"Software\\DorteFen\MSS60Tool\\", true);
+                        oldRegistryKey8.DeleteValue(s2);
+                    }
+                    if (s2.Contains("License_"))
+                    {
+                        string objValue = string.Empty;
+                        RegistryKey regkeyxor = null;
+                        if (Environment.Is64BitOperatingSystem)
+                        {
+                            regkeyxor = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
+
+                        }
+                        else
+                        {
+                            regkeyxor = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32);
+                        }
+                        regkeyxor = regkeyxor.OpenSubKey(@"Software\\DorteFen\MSS60Tool\\");
+                        string readvalue = regkeyxor.GetValue(s2).ToString();
+
+                        RegistryKey myLicKey = Registry.CurrentUser.CreateSubKey("Software\\\\DorteFen\\\\MSS60Tool\\\\Licenses");
+                        myLicKey.SetValue(s2, readvalue);
+                        RegistryKey oldRegistryKey8 = Registry.CurrentUser.OpenSubKey(@"Software\\DorteFen\MSS60Tool\\", true);
+                        oldRegistryKey8.DeleteValue(s2);
+                    }
+                }
+            }
+            catch
+            {
+                Registry.CurrentUser.CreateSubKey(@"Software\\DorteFen\MSS60Tool\\Licenses");
+                Registry.CurrentUser.CreateSubKey(@"Software\\DorteFen\MSS60Tool\\Requests");
+            }
+
+
+            List<MyComboClass> ActList = new List<MyComboClass>();
+
+            LicenseListCombo.SelectedIndex = 0;
+
+            try
+            {
+                RegistryKey registrya;
+                Dictionary<string, object> tempnames;
+                using (registrya = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\DorteFen\MSS60Tool\Licenses"))
+                {
+
+                    tempnames = registrya.GetValueNames()
+                    .ToDictionary(name => name.Substring(8), registrya.GetValue);
+
+                }
+                int myindex = 0;
+                foreach (var tempname in tempnames)
+                {
+                    rows.Add(new Tuple<int, string, string>(myindex, tempname.Key.ToString(), tempname.Value.ToString()));
+                    ActList.Add(new MyComboClass(tempname.Key.ToString(), myindex.ToString()));
+                    LicenseListCombo.DisplayMemberPath = "MyDesc";
+                    LicenseListCombo.SelectedValuePath = "MyHex";
+                    LicenseListCombo.ItemsSource = ActList;
+                    myindex++;
+
+                }
+            }
+            catch 
+            {
+
+            }
+
+            try
+            {
+                RegistryKey registryeh;
+                Dictionary<string, object> tempnames1;
+                using (registryeh = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\DorteFen\MSS60Tool\Requests"))
+                {
+
+                    tempnames1 = registryeh.GetValueNames()
+                    .ToDictionary(name => name.Substring(5), registryeh.GetValue);
+
+                    tempcount = tempnames1.Count();
+                }
+                int myindex = 0;
+                foreach (var tempname in tempnames1)
+                {
+                    rows2.Add(new Tuple<int, string, string>(myindex, tempname.Key.ToString(), tempname.Value.ToString()));
+                    myindex++;
+
+                }
+            }
+            catch
+            {
+
+            }
+        }
+
+        public class MyComboClass
+        {
+            public string MyDesc { get; set; }
+            public string MyHex { get; set; }
+
+            public MyComboClass(string desc, string hex)
+            {
+                MyDesc = desc;
+                MyHex = hex;
+            }
+        }
+        private void BackupButton_Click(object sender, RoutedEventArgs e)
+        {
+            RegistryKey backup1 = Registry.CurrentUser.CreateSubKey("Software\\\\DorteFen\\\\MSS60Tool\\\\Licenses");
+            RegistryKey backup2 = Registry.CurrentUser.CreateSubKey("Software\\\\DorteFen\\\\MSS60Tool\\\\Requests");
+            backup2.SetValue("GUID_" + VersionBox.Text, CheckforGUID);
+            backup1.SetValue("License_" + VersionBox.Text, CheckforLic);
+
+            backup1.Close();
+            backup2.Close();
+            MessageBox.Show("Licenses backed up OK!");
+        }
+
+        private void RemoveButton_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                RegistryKey oldRegistryKey8 = Registry.CurrentUser.OpenSubKey(@"Software\\DorteFen\\MSS60Tool\\", true);
+                oldRegistryKey8.DeleteValue("GUID");
+                oldRegistryKey8.DeleteValue("License");
+                MessageBox.Show("Licenses deleted OK! The application will now restart!");
+                System.Windows.Forms.Application.Restart();
+                System.Windows.Application.Current.Shutdown();
+            }
+            catch
+            {
+                MessageBox.Show("Unable to remove license, perhaps you've already removed it?!");
+            }
+        }
+
+        private void SwitchButton_Click(object sender, RoutedEventArgs e)
+        {
+
+            string MyValueThing = LicenseListCombo.Text;
+            MyComboClass mycurrentselection = (MyComboClass)LicenseListCombo.SelectedItem;
+
+            string myname = mycurrentselection.MyDesc;
+            string myhex = mycurrentselection.MyHex;
+
+            RegistryKey myBaseKey = Registry.CurrentUser.CreateSubKey("Software\\\\DorteFen\\\\MSS60Tool\\");
+
+            RegistryKey myLicKey = Registry.CurrentUser.CreateSubKey("Software\\\\DorteFen\\\\MSS60Tool\\\\Licenses");
+            RegistryKey myReqKey = Registry.CurrentUser.CreateSubKey("Software\\\\DorteFen\\\\MSS60Tool\\\\Requests");
+
+            if (CheckforLic != null)
+            {
+                myLicKey.SetValue("License_" + VersionBox.Text, CheckforLic);
+                myReqKey.SetValue("GUID_" + VersionBox.Text, CheckforGUID);
+                myLicKey.Close();
+                myReqKey.Close();
+                RegistryKey oldRegistryKey8 = Registry.CurrentUser.OpenSubKey("Software\\\\DorteFen\\\\MSS60Tool\\", true);
+                oldRegistryKey8.DeleteValue("GUID");
+                oldRegistryKey8.DeleteValue("License");
+                oldRegistryKey8.Close();
+            }
+            RegistryKey myLicKey1 = Registry.CurrentUser.CreateSubKey("Software\\\\DorteFen\\\\MSS60Tool\\\\");
+
+            List<Tuple<int, string, string>> rows500 = new List<Tuple<int, string, string>>();
+            List<Tuple<int, string, string>> rows501 = new List<Tuple<int, string, string>>();
+
+            try
+            {
+                RegistryKey registrya;
+                Dictionary<string, object> tempnames;
+                using (registrya = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\DorteFen\MSS60Tool\Licenses"))
+                {
+
+                    tempnames = registrya.GetValueNames()
+                    .ToDictionary(name => name.Substring(8), registrya.GetValue);
+
+                }
+                int myindex = 0;
+                foreach (var tempname in tempnames)
+                {
+                    rows500.Add(new Tuple<int, string, string>(myindex, tempname.Key.ToString(), tempname.Value.ToString()));
+
+                    myindex++;
+                }
+            }
+            catch { }
+            try
+            {
+                RegistryKey registrya;
+                Dictionary<string, object> tempnames;
+                using (registrya = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\DorteFen\MSS60Tool\Requests"))
+                {
+
+                    tempnames = registrya.GetValueNames()
+                    .ToDictionary(name => name.Substring(5), registrya.GetValue);
+
+                    tempcount = tempnames.Count();
+                }
+                int myindex = 0;
+                foreach (var tempname in tempnames)
+                {
+                    rows501.Add(new Tuple<int, string, string>(myindex, tempname.Key.ToString(), tempname.Value.ToString()));
+
+                    myindex++;
+                }
+            }
+            catch { }
+
+            foreach (Tuple<int, string, string> items in rows501)
+            {
+                if (items.Item2.Equals(myname))
+                {
+                    myLicKey1.SetValue("GUID", items.Item3);
+                    Registry.CurrentUser.OpenSubKey(@"SOFTWARE\DorteFen\MSS60Tool\Requests", true).DeleteValue("GUID_" + items.Item2);
+                }
+            }
+
+            foreach (Tuple<int, string, string> items in rows500)
+            {
+                if (items.Item2.Equals(myname))
+                {
+                    myLicKey1.SetValue("License", items.Item3);
+                    Registry.CurrentUser.OpenSubKey(@"SOFTWARE\DorteFen\MSS60Tool\Licenses", true).DeleteValue("License_" + items.Item2);
+                    VersionBox.Text = items.Item2;
+                }
+            }
+            MessageBox.Show("License Switched OK, the application will now restart!");
+            System.Windows.Forms.Application.Restart();
+            System.Windows.Application.Current.Shutdown();
+        }
+    }
+}
