@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Security.Cryptography;
 using Microsoft.Win32;
+using ComboBoxClass = MSS60_Binary_Modification_Tool.DeActivateLicense.MyComboClass;
 
 namespace MSS60_Binary_Modification_Tool
 {
