@@ -531,5 +531,14 @@ namespace MSS60_Binary_Modification_Tool
             SportSlider15.Value = 500;
             #endregion
         }
+
+        /// <summary>
+        /// Opens the licence maintenance window, where the licence status is shown and licences are backed up, removed and switched.
+        /// </summary>
+        private void LicenseMaintenanceButton_Click(object sender, RoutedEventArgs e)
+        {
+            DeActivateLicense LicenseMaintenance = new DeActivateLicense();
+            LicenseMaintenance.ShowDialog();
+        }
         }
 }
