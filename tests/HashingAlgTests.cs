@@ -15,9 +15,10 @@ namespace MSS60MagicTool.Tests
         [Fact]
         public void DecryptRijndael_ReadsTheLicenceRequest()
         {
-            string[] fields = HashingAlg.DecryptRijndael("Dx4tPEtaaXiHlqW0w9Lh8DDAz9GX5BshrM0RE9ED75BbkmUeAP0sZCbkEFoVaRc6zGc8KnI+soff2wTmfCQ6fA==", "").Split('/');
+            string request = HashingAlg.DecryptRijndael("Dx4tPEtaaXiHlqW0w9Lh8DDAz9GX5BshrM0RE9ED75BbkmUeAP0sZCbkEFoVaRc6zGc8KnI+soff2wTmfCQ6fA==", "");
+            string[] fields = request.Split('/');
 
-            Assert.Equal("ID-7F3A/Request/MultiVer/2026-12-13/1CA0S", string.Join("/", fields));
+            Assert.Equal("ID-7F3A/Request/MultiVer/2026-12-13/1CA0S", request);
             Assert.Equal("MultiVer", fields[2]);
             Assert.Equal("1CA0S", fields[4]);
         }
