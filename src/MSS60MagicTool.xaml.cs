@@ -301,6 +301,7 @@ namespace MSS60_Binary_Modification_Tool
             {
                 RegistryAccess = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32);
             }
+            RegistryKey BaseKey = RegistryAccess;
 
             // Any failure here is swallowed on purpose: a missing key, a missing value or a null
             // returned by OpenSubKey all leave DisclaimerState empty, which makes the disclaimer
@@ -314,6 +315,11 @@ namespace MSS60_Binary_Modification_Tool
             catch (Exception)
             {
             }
+
+            // Both handles are closed once the state is read; RegistryAccess is null when the key
+            // does not exist, and still the base key when OpenSubKey threw.
+            RegistryAccess?.Close();
+            BaseKey.Close();
 
             // Only the exact string "True" skips the disclaimer, so any other stored value,
             // including a different casing, shows it again.
@@ -341,7 +347,7 @@ namespace MSS60_Binary_Modification_Tool
                                 Key = Registry.CurrentUser.CreateSubKey("Software\\DorteFen\\MSS60Tool");
                                 Key.SetValue("DisclaimerAccepted", "True");
 
-                                Registry.CurrentUser.CreateSubKey("Software\\DorteFen\\MSS60Tool\\Licenses");
+                                Registry.CurrentUser.CreateSubKey("Software\\DorteFen\\MSS60Tool\\Licenses").Close();
                                 ReqKey = Registry.CurrentUser.CreateSubKey("Software\\DorteFen\\MSS60Tool\\Requests");
 
                                 Key.Close();
