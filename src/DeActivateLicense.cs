@@ -49,8 +49,8 @@ namespace MSS60_Binary_Modification_Tool
             InitializeComponent();
             this.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
 
-            List<Tuple<int, string, string>> rows = new List<Tuple<int, string, string>>();
-            List<Tuple<int, string, string>> rows2 = new List<Tuple<int, string, string>>();
+            List<Tuple<int, string, string>> licenseRows = new List<Tuple<int, string, string>>();
+            List<Tuple<int, string, string>> requestRows = new List<Tuple<int, string, string>>();
 
             StatusBox.Text = "N/A";
             GeneratedBox.Text = "N/A";
@@ -76,11 +76,11 @@ namespace MSS60_Binary_Modification_Tool
             {
                 rk = rk.OpenSubKey(@"Software\\DorteFen\\MSS60Tool\\", true);
                 CheckforGUID = rk.GetValue("GUID").ToString();
-                string[] decryptedvalsæ = HashingAlg.DecryptRijndael(CheckforGUID, "").Split('/');
+                string[] decryptedvals = HashingAlg.DecryptRijndael(CheckforGUID, "").Split('/');
 
 
-                TypeBox.Text = decryptedvalsæ[2];
-                VersionBox.Text = decryptedvalsæ[4];
+                TypeBox.Text = decryptedvals[2];
+                VersionBox.Text = decryptedvals[4];
                 GeneratedBox.Text = "Yes";
                 LicReqFoundInReg = true;
             }
@@ -114,51 +114,51 @@ namespace MSS60_Binary_Modification_Tool
             try
             {
                 Registry.CurrentUser.OpenSubKey(@"SOFTWARE\\DorteFen\\MSS60Tool\\Licenses").GetValueNames();
-                RegistryKey rk7 = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\\DorteFen\\MSS60Tool\\");
-                string[] valueNames10 = rk7.GetValueNames();
-                foreach (string s2 in valueNames10)
+                RegistryKey toolKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\\DorteFen\\MSS60Tool\\");
+                string[] valueNames = toolKey.GetValueNames();
+                foreach (string valueName in valueNames)
                 {
-                    if (s2.Contains("GUID_"))
+                    if (valueName.Contains("GUID_"))
                     {
                         string objValue = string.Empty;
-                        RegistryKey regkeyxor = null;
+                        RegistryKey readKey = null;
                         if (Environment.Is64BitOperatingSystem)
                         {
-                            regkeyxor = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
+                            readKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
 
                         }
                         else
                         {
-                            regkeyxor = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32);
+                            readKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32);
                         }
-                        regkeyxor = regkeyxor.OpenSubKey(@"Software\\DorteFen\\MSS60Tool\\");
-                        string readvalue = regkeyxor.GetValue(s2).ToString();
+                        readKey = readKey.OpenSubKey(@"Software\\DorteFen\\MSS60Tool\\");
+                        string readvalue = readKey.GetValue(valueName).ToString();
 
                         RegistryKey myGuidKey = Registry.CurrentUser.CreateSubKey("Software\\\\DorteFen\\\\MSS60Tool\\\\Requests\\\\");
-                        myGuidKey.SetValue(s2, readvalue);
-                        RegistryKey oldRegistryKey8 = Registry.CurrentUser.OpenSubKey(@"Software\\DorteFen\MSS60Tool\\", true);
-                        oldRegistryKey8.DeleteValue(s2);
+                        myGuidKey.SetValue(valueName, readvalue);
+                        RegistryKey oldRegistryKey = Registry.CurrentUser.OpenSubKey(@"Software\\DorteFen\MSS60Tool\\", true);
+                        oldRegistryKey.DeleteValue(valueName);
                     }
-                    if (s2.Contains("License_"))
+                    if (valueName.Contains("License_"))
                     {
                         string objValue = string.Empty;
-                        RegistryKey regkeyxor = null;
+                        RegistryKey readKey = null;
                         if (Environment.Is64BitOperatingSystem)
                         {
-                            regkeyxor = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
+                            readKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
 
                         }
                         else
                         {
-                            regkeyxor = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32);
+                            readKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32);
                         }
-                        regkeyxor = regkeyxor.OpenSubKey(@"Software\\DorteFen\MSS60Tool\\");
-                        string readvalue = regkeyxor.GetValue(s2).ToString();
+                        readKey = readKey.OpenSubKey(@"Software\\DorteFen\MSS60Tool\\");
+                        string readvalue = readKey.GetValue(valueName).ToString();
 
                         RegistryKey myLicKey = Registry.CurrentUser.CreateSubKey("Software\\\\DorteFen\\\\MSS60Tool\\\\Licenses");
-                        myLicKey.SetValue(s2, readvalue);
-                        RegistryKey oldRegistryKey8 = Registry.CurrentUser.OpenSubKey(@"Software\\DorteFen\MSS60Tool\\", true);
-                        oldRegistryKey8.DeleteValue(s2);
+                        myLicKey.SetValue(valueName, readvalue);
+                        RegistryKey oldRegistryKey = Registry.CurrentUser.OpenSubKey(@"Software\\DorteFen\MSS60Tool\\", true);
+                        oldRegistryKey.DeleteValue(valueName);
                     }
                 }
             }
@@ -175,19 +175,19 @@ namespace MSS60_Binary_Modification_Tool
 
             try
             {
-                RegistryKey registrya;
+                RegistryKey licensesKey;
                 Dictionary<string, object> tempnames;
-                using (registrya = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\DorteFen\MSS60Tool\Licenses"))
+                using (licensesKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\DorteFen\MSS60Tool\Licenses"))
                 {
 
-                    tempnames = registrya.GetValueNames()
-                    .ToDictionary(name => name.Substring(8), registrya.GetValue);
+                    tempnames = licensesKey.GetValueNames()
+                    .ToDictionary(name => name.Substring(8), licensesKey.GetValue);
 
                 }
                 int myindex = 0;
                 foreach (var tempname in tempnames)
                 {
-                    rows.Add(new Tuple<int, string, string>(myindex, tempname.Key.ToString(), tempname.Value.ToString()));
+                    licenseRows.Add(new Tuple<int, string, string>(myindex, tempname.Key.ToString(), tempname.Value.ToString()));
                     ActList.Add(new MyComboClass(tempname.Key.ToString(), myindex.ToString()));
                     LicenseListCombo.DisplayMemberPath = "MyDesc";
                     LicenseListCombo.SelectedValuePath = "MyHex";
@@ -203,20 +203,20 @@ namespace MSS60_Binary_Modification_Tool
 
             try
             {
-                RegistryKey registryeh;
-                Dictionary<string, object> tempnames1;
-                using (registryeh = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\DorteFen\MSS60Tool\Requests"))
+                RegistryKey requestsKey;
+                Dictionary<string, object> tempnames;
+                using (requestsKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\DorteFen\MSS60Tool\Requests"))
                 {
 
-                    tempnames1 = registryeh.GetValueNames()
-                    .ToDictionary(name => name.Substring(5), registryeh.GetValue);
+                    tempnames = requestsKey.GetValueNames()
+                    .ToDictionary(name => name.Substring(5), requestsKey.GetValue);
 
-                    tempcount = tempnames1.Count();
+                    tempcount = tempnames.Count();
                 }
                 int myindex = 0;
-                foreach (var tempname in tempnames1)
+                foreach (var tempname in tempnames)
                 {
-                    rows2.Add(new Tuple<int, string, string>(myindex, tempname.Key.ToString(), tempname.Value.ToString()));
+                    requestRows.Add(new Tuple<int, string, string>(myindex, tempname.Key.ToString(), tempname.Value.ToString()));
                     myindex++;
 
                 }
@@ -240,13 +240,13 @@ namespace MSS60_Binary_Modification_Tool
         }
         private void BackupButton_Click(object sender, RoutedEventArgs e)
         {
-            RegistryKey backup1 = Registry.CurrentUser.CreateSubKey("Software\\\\DorteFen\\\\MSS60Tool\\\\Licenses");
-            RegistryKey backup2 = Registry.CurrentUser.CreateSubKey("Software\\\\DorteFen\\\\MSS60Tool\\\\Requests");
-            backup2.SetValue("GUID_" + VersionBox.Text, CheckforGUID);
-            backup1.SetValue("License_" + VersionBox.Text, CheckforLic);
+            RegistryKey backupLicKey = Registry.CurrentUser.CreateSubKey("Software\\\\DorteFen\\\\MSS60Tool\\\\Licenses");
+            RegistryKey backupReqKey = Registry.CurrentUser.CreateSubKey("Software\\\\DorteFen\\\\MSS60Tool\\\\Requests");
+            backupReqKey.SetValue("GUID_" + VersionBox.Text, CheckforGUID);
+            backupLicKey.SetValue("License_" + VersionBox.Text, CheckforLic);
 
-            backup1.Close();
-            backup2.Close();
+            backupLicKey.Close();
+            backupReqKey.Close();
             MessageBox.Show("Licenses backed up OK!");
         }
 
@@ -254,9 +254,9 @@ namespace MSS60_Binary_Modification_Tool
         {
             try
             {
-                RegistryKey oldRegistryKey8 = Registry.CurrentUser.OpenSubKey(@"Software\\DorteFen\\MSS60Tool\\", true);
-                oldRegistryKey8.DeleteValue("GUID");
-                oldRegistryKey8.DeleteValue("License");
+                RegistryKey oldRegistryKey = Registry.CurrentUser.OpenSubKey(@"Software\\DorteFen\\MSS60Tool\\", true);
+                oldRegistryKey.DeleteValue("GUID");
+                oldRegistryKey.DeleteValue("License");
                 MessageBox.Show("Licenses deleted OK! The application will now restart!");
                 System.Windows.Forms.Application.Restart();
                 System.Windows.Application.Current.Shutdown();
@@ -287,31 +287,31 @@ namespace MSS60_Binary_Modification_Tool
                 myReqKey.SetValue("GUID_" + VersionBox.Text, CheckforGUID);
                 myLicKey.Close();
                 myReqKey.Close();
-                RegistryKey oldRegistryKey8 = Registry.CurrentUser.OpenSubKey("Software\\\\DorteFen\\\\MSS60Tool\\", true);
-                oldRegistryKey8.DeleteValue("GUID");
-                oldRegistryKey8.DeleteValue("License");
-                oldRegistryKey8.Close();
+                RegistryKey oldRegistryKey = Registry.CurrentUser.OpenSubKey("Software\\\\DorteFen\\\\MSS60Tool\\", true);
+                oldRegistryKey.DeleteValue("GUID");
+                oldRegistryKey.DeleteValue("License");
+                oldRegistryKey.Close();
             }
-            RegistryKey myLicKey1 = Registry.CurrentUser.CreateSubKey("Software\\\\DorteFen\\\\MSS60Tool\\\\");
+            RegistryKey myToolKey = Registry.CurrentUser.CreateSubKey("Software\\\\DorteFen\\\\MSS60Tool\\\\");
 
-            List<Tuple<int, string, string>> rows500 = new List<Tuple<int, string, string>>();
-            List<Tuple<int, string, string>> rows501 = new List<Tuple<int, string, string>>();
+            List<Tuple<int, string, string>> licenseRows = new List<Tuple<int, string, string>>();
+            List<Tuple<int, string, string>> requestRows = new List<Tuple<int, string, string>>();
 
             try
             {
-                RegistryKey registrya;
+                RegistryKey licensesKey;
                 Dictionary<string, object> tempnames;
-                using (registrya = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\DorteFen\MSS60Tool\Licenses"))
+                using (licensesKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\DorteFen\MSS60Tool\Licenses"))
                 {
 
-                    tempnames = registrya.GetValueNames()
-                    .ToDictionary(name => name.Substring(8), registrya.GetValue);
+                    tempnames = licensesKey.GetValueNames()
+                    .ToDictionary(name => name.Substring(8), licensesKey.GetValue);
 
                 }
                 int myindex = 0;
                 foreach (var tempname in tempnames)
                 {
-                    rows500.Add(new Tuple<int, string, string>(myindex, tempname.Key.ToString(), tempname.Value.ToString()));
+                    licenseRows.Add(new Tuple<int, string, string>(myindex, tempname.Key.ToString(), tempname.Value.ToString()));
 
                     myindex++;
                 }
@@ -319,40 +319,40 @@ namespace MSS60_Binary_Modification_Tool
             catch { }
             try
             {
-                RegistryKey registrya;
+                RegistryKey requestsKey;
                 Dictionary<string, object> tempnames;
-                using (registrya = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\DorteFen\MSS60Tool\Requests"))
+                using (requestsKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\DorteFen\MSS60Tool\Requests"))
                 {
 
-                    tempnames = registrya.GetValueNames()
-                    .ToDictionary(name => name.Substring(5), registrya.GetValue);
+                    tempnames = requestsKey.GetValueNames()
+                    .ToDictionary(name => name.Substring(5), requestsKey.GetValue);
 
                     tempcount = tempnames.Count();
                 }
                 int myindex = 0;
                 foreach (var tempname in tempnames)
                 {
-                    rows501.Add(new Tuple<int, string, string>(myindex, tempname.Key.ToString(), tempname.Value.ToString()));
+                    requestRows.Add(new Tuple<int, string, string>(myindex, tempname.Key.ToString(), tempname.Value.ToString()));
 
                     myindex++;
                 }
             }
             catch { }
 
-            foreach (Tuple<int, string, string> items in rows501)
+            foreach (Tuple<int, string, string> items in requestRows)
             {
                 if (items.Item2.Equals(myname))
                 {
-                    myLicKey1.SetValue("GUID", items.Item3);
+                    myToolKey.SetValue("GUID", items.Item3);
                     Registry.CurrentUser.OpenSubKey(@"SOFTWARE\DorteFen\MSS60Tool\Requests", true).DeleteValue("GUID_" + items.Item2);
                 }
             }
 
-            foreach (Tuple<int, string, string> items in rows500)
+            foreach (Tuple<int, string, string> items in licenseRows)
             {
                 if (items.Item2.Equals(myname))
                 {
-                    myLicKey1.SetValue("License", items.Item3);
+                    myToolKey.SetValue("License", items.Item3);
                     Registry.CurrentUser.OpenSubKey(@"SOFTWARE\DorteFen\MSS60Tool\Licenses", true).DeleteValue("License_" + items.Item2);
                     VersionBox.Text = items.Item2;
                 }
