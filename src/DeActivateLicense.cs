@@ -120,7 +120,6 @@ namespace MSS60_Binary_Modification_Tool
                 {
                     if (valueName.Contains("GUID_"))
                     {
-                        string objValue = string.Empty;
                         RegistryKey readKey = null;
                         if (Environment.Is64BitOperatingSystem)
                         {
@@ -141,7 +140,6 @@ namespace MSS60_Binary_Modification_Tool
                     }
                     if (valueName.Contains("License_"))
                     {
-                        string objValue = string.Empty;
                         RegistryKey readKey = null;
                         if (Environment.Is64BitOperatingSystem)
                         {
@@ -187,8 +185,8 @@ namespace MSS60_Binary_Modification_Tool
                 int myindex = 0;
                 foreach (var tempname in tempnames)
                 {
-                    licenseRows.Add(new Tuple<int, string, string>(myindex, tempname.Key.ToString(), tempname.Value.ToString()));
-                    ActList.Add(new MyComboClass(tempname.Key.ToString(), myindex.ToString()));
+                    licenseRows.Add(new Tuple<int, string, string>(myindex, tempname.Key, tempname.Value.ToString()));
+                    ActList.Add(new MyComboClass(tempname.Key, myindex.ToString()));
                     LicenseListCombo.DisplayMemberPath = "MyDesc";
                     LicenseListCombo.SelectedValuePath = "MyHex";
                     LicenseListCombo.ItemsSource = ActList;
@@ -216,7 +214,7 @@ namespace MSS60_Binary_Modification_Tool
                 int myindex = 0;
                 foreach (var tempname in tempnames)
                 {
-                    requestRows.Add(new Tuple<int, string, string>(myindex, tempname.Key.ToString(), tempname.Value.ToString()));
+                    requestRows.Add(new Tuple<int, string, string>(myindex, tempname.Key, tempname.Value.ToString()));
                     myindex++;
 
                 }
@@ -270,11 +268,9 @@ namespace MSS60_Binary_Modification_Tool
         private void SwitchButton_Click(object sender, RoutedEventArgs e)
         {
 
-            string MyValueThing = LicenseListCombo.Text;
             MyComboClass mycurrentselection = (MyComboClass)LicenseListCombo.SelectedItem;
 
             string myname = mycurrentselection.MyDesc;
-            string myhex = mycurrentselection.MyHex;
 
             RegistryKey myBaseKey = Registry.CurrentUser.CreateSubKey("Software\\\\DorteFen\\\\MSS60Tool\\");
 
@@ -311,7 +307,7 @@ namespace MSS60_Binary_Modification_Tool
                 int myindex = 0;
                 foreach (var tempname in tempnames)
                 {
-                    licenseRows.Add(new Tuple<int, string, string>(myindex, tempname.Key.ToString(), tempname.Value.ToString()));
+                    licenseRows.Add(new Tuple<int, string, string>(myindex, tempname.Key, tempname.Value.ToString()));
 
                     myindex++;
                 }
@@ -332,7 +328,7 @@ namespace MSS60_Binary_Modification_Tool
                 int myindex = 0;
                 foreach (var tempname in tempnames)
                 {
-                    requestRows.Add(new Tuple<int, string, string>(myindex, tempname.Key.ToString(), tempname.Value.ToString()));
+                    requestRows.Add(new Tuple<int, string, string>(myindex, tempname.Key, tempname.Value.ToString()));
 
                     myindex++;
                 }
