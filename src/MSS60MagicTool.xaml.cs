@@ -421,10 +421,10 @@ namespace MSS60_Binary_Modification_Tool
             // Rev values run from 1000 to 9000 inclusive in steps of 100, giving 81 entries in
             // each list.
             int i = 1000; //Minimum
-            int count = 9000; //Maximum
-            int j = 100; //Step Size
+            int maximum = 9000;
+            int stepSize = 100;
 
-            while (i <= count)
+            while (i <= maximum)
             {
                 // Each entry pairs the decimal text shown to the user with a four-digit upper-case
                 // hex string, for example 1000 becomes "03E8" and 9000 becomes "2328". The X4
@@ -433,7 +433,7 @@ namespace MSS60_Binary_Modification_Tool
                 // The temperature rev list is a separate list with the same values, so the in-gear
                 // and temperature combo boxes never share one list object.
                 RPMTempCombo.Add(new ComboBoxClass(i.ToString(), i.ToString("X4")));
-                i = i + j;
+                i = i + stepSize;
             }
 
             #region FDComboBox Data Population
