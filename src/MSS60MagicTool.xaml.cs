@@ -310,7 +310,6 @@ namespace MSS60_Binary_Modification_Tool
             {
                 RegistryAccess = RegistryAccess.OpenSubKey("Software\\\\DorteFen\\\\MSS60Tool", true);
                 DisclaimerState = RegistryAccess.GetValue("DisclaimerAccepted").ToString();
-                RegistryAccess.GetValueNames().ToString();
             }
             catch (Exception)
             {
